@@ -1,0 +1,9 @@
+using System;
+
+namespace com.dorvarix.rdepocket
+{
+	public struct DeviceAdapter_Fields
+	{
+		public static readonly System.String UNDEFINED_VALUE="?????";
+	}
+}
