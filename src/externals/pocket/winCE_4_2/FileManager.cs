@@ -6,7 +6,7 @@ namespace com.dorvarix.rdepocket
 	using System.Net;
 	using ICSharpCode.SharpZipLib;
 	using ICSharpCode.SharpZipLib.Zip;
-	using ICSharpCode.SharpZipLib.Checksums;
+	using ICSharpCode.SharpZipLib.Checksum;
 	
 	public class FileManager
 	{

@@ -11,7 +11,6 @@ namespace com.dorvarix.rdepocket
 	using System.Windows.Forms;
 	using System.Text;
 	
-	using Com.Transparent.Ready.Comm;
 	using Com.Dorvarix.Thinlet.Rde;
 	
 	public abstract class RdeAbstract : RdvAbstract
@@ -194,7 +193,7 @@ namespace com.dorvarix.rdepocket
 				StringBuilder out_Renamed = new StringBuilder();
 				exportRecursively(0, RdeAbstract.ROOT_NODE, (System.Object[]) clipBoard, null, out_Renamed);
 				
-				System.Byte[] byteArray = Com.Dorvarix.Thinlet.Rde.SupportClass.ToByteArray(out_Renamed.ToString());
+				System.Byte[] byteArray = com.dorvarix.rdepocket.SupportClass.ToByteArray(out_Renamed.ToString());
 				System.IO.MemoryStream stream = new System.IO.MemoryStream(byteArray);
 				System.Object dom = parseDOM(stream);
 				System.Object node = Thinlet.getDOMNode(dom, "name", 0);
