@@ -1,0 +1,67 @@
+using System;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using com.dorvarix.rdepocket;
+using Xunit;
+
+namespace RdePocket.Tests
+{
+	// Form1 as a user drives it: its controls and handlers, and the dialogs it opens
+	public static class Program
+	{
+		public static Form1 Start()
+		{
+			Form1 form = new Form1();
+			form.Show();
+			return form;
+		}
+
+		public static T Field<T>(this Form form, string name)
+		{
+			return (T) form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(form);
+		}
+
+		public static void Call(this Form form, string handler)
+		{
+			form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] {form, EventArgs.Empty});
+		}
+
+		public static bool Connect(this Form1 form, string address)
+		{
+			form.Field<TextBox>("urlTextBox").Text = address;
+			form.Field<Button>("OkUrlButton").PerformClick();
+			return form.Field<ComboBox>("tablesNameComboBox").Enabled;
+		}
+
+		// Lets the window work until the condition holds
+		public static void Until(Func<bool> condition)
+		{
+			for (DateTime end = DateTime.Now.AddSeconds(15); !condition(); Thread.Sleep(20))
+			{
+				Assert.True(DateTime.Now < end, "timed out");
+				Application.DoEvents();
+			}
+		}
+
+		// Answers the next dialog of type T
+		public static void Answer<T>(Action<T> answer) where T : Form
+		{
+			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				foreach (Form form in Application.OpenForms)
+				{
+					if (form is T && form.Visible)
+					{
+						timer.Dispose();
+						answer((T) form);
+						return;
+					}
+				}
+			};
+			timer.Start();
+		}
+	}
+}
