@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
@@ -33,6 +34,25 @@ namespace RdePocket.Tests
 			info.RedirectStandardOutput = true;
 			process = Process.Start(info);
 			Folder = process.StandardOutput.ReadLine().Substring("folder: ".Length);
+		}
+
+		// The tables saved on the device, none when null
+		public void Tables(string tables)
+		{
+			string zip = Path.Combine(Folder, "wwwroot/rdt/rdt.zip");
+			File.Delete(zip);
+			if (tables == null) return;
+			using (ZipArchive archive = ZipFile.Open(zip, ZipArchiveMode.Create))
+			using (StreamWriter writer = new StreamWriter(archive.CreateEntry("rdt.xml").Open()))
+			{
+				writer.Write("<definitions>" + tables + "</definitions>");
+			}
+		}
+
+		public static string Table(string name, string rows)
+		{
+			return "<table><column name=\"name\" type=\"name\"/><column name=\"address\" type=\"address\"/><column name=\"type\" type=\"type\"/>"
+				+ "<column name=\"value\" type=\"value\"/><name>" + name + "</name><rate>1000</rate>" + rows + "<data/></table>";
 		}
 
 		public void Stop()

@@ -10,11 +10,36 @@ namespace RdePocket.Tests
 	// Form1 as a user drives it: its controls and handlers, and the dialogs it opens
 	public static class Program
 	{
-		public static Form1 Start()
+		// Opens the main window for the test, then closes it as the user does
+		public static void Run(Action<Form1> test)
 		{
 			Form1 form = new Form1();
 			form.Show();
-			return form;
+			try
+			{
+				test(form);
+			}
+			finally
+			{
+				form.Close();
+			}
+		}
+
+		public static object[] Items(ComboBox box)
+		{
+			object[] items = new object[box.Items.Count];
+			box.Items.CopyTo(items, 0);
+			return items;
+		}
+
+		// The text of a dialog
+		public static string Said(Form dialog)
+		{
+			foreach (Control control in dialog.Controls)
+			{
+				if (control is Label) return control.Text;
+			}
+			return null;
 		}
 
 		public static T Field<T>(this Form form, string name)
