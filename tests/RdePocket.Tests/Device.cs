@@ -55,6 +55,19 @@ namespace RdePocket.Tests
 				+ "<column name=\"value\" type=\"value\"/><name>" + name + "</name><rate>1000</rate>" + rows + "<data/></table>";
 		}
 
+		public static string Row(string name, string address, string type)
+		{
+			return "<data><name>" + name + "</name><address>" + address + "</address><type>" + type + "</type></data>";
+		}
+
+		// The device's SOAP service, as the program reaches it
+		public static com.dorvarix.rdepocket.SymbolicXmlDa.SymbolicXmlDa Service()
+		{
+			com.dorvarix.rdepocket.SymbolicXmlDa.SymbolicXmlDa service = new com.dorvarix.rdepocket.SymbolicXmlDa.SymbolicXmlDa();
+			service.Url = "http://" + Host + "/ws/SymbolicXmlDa";
+			return service;
+		}
+
 		public void Stop()
 		{
 			process.Kill();

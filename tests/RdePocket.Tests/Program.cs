@@ -59,6 +59,16 @@ namespace RdePocket.Tests
 			return form.Field<ComboBox>("tablesNameComboBox").Enabled;
 		}
 
+		// Types text in a cell of the grid as the user does
+		public static void Type(this Form1 form, int row, int col, string text)
+		{
+			DataGridView grid = (DataGridView) form.dataFlexGrid.Controls[0];
+			grid.CurrentCell = grid[col - 1, row - 1];
+			grid.BeginEdit(true);
+			grid.EditingControl.Text = text;
+			grid.EndEdit();
+		}
+
 		// Lets the window work until the condition holds
 		public static void Until(Func<bool> condition)
 		{
