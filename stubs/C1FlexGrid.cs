@@ -133,6 +133,7 @@ namespace C1.Win.C1FlexGrid
 	public class C1FlexGrid : Control
 	{
 		private readonly DataGridView grid = new DataGridView();
+		private bool validated; // ValidateEdit was raised for the edit that ends
 		public readonly TextBox Editor = new TextBox(); // Holds the text of the cell being edited
 		public readonly CellStyleCollection Styles;
 		public readonly ColumnCollection Cols;
@@ -160,11 +161,7 @@ namespace C1.Win.C1FlexGrid
 			grid.CurrentCellChanged += delegate { if (RowColChange != null) RowColChange(this, EventArgs.Empty); };
 			grid.CellBeginEdit += gridCellBeginEdit;
 			grid.CellValidating += gridCellValidating;
-			grid.CellParsing += delegate(object sender, DataGridViewCellParsingEventArgs e) { e.Value = Editor.Text; e.ParsingApplied = true; };
-			grid.CellEndEdit += delegate(object sender, DataGridViewCellEventArgs e)
-			{
-				if (AfterEdit != null) AfterEdit(this, new RowColEventArgs(e.RowIndex + 1, e.ColumnIndex + 1));
-			};
+			grid.CellEndEdit += gridCellEndEdit;
 			grid.Scroll += gridScroll;
 			grid.RowPostPaint += gridRowPostPaint;
 			Controls.Add(grid);
@@ -186,6 +183,15 @@ namespace C1.Win.C1FlexGrid
 			ValidateEditEventArgs args = new ValidateEditEventArgs(e.RowIndex + 1, e.ColumnIndex + 1);
 			if (ValidateEdit != null) ValidateEdit(this, args);
 			e.Cancel = args.Cancel;
+			validated = !args.Cancel;
+		}
+
+		private void gridCellEndEdit(object sender, DataGridViewCellEventArgs e)
+		{
+			if (!validated) return;
+			validated = false;
+			grid[e.ColumnIndex, e.RowIndex].Value = Editor.Text;
+			if (AfterEdit != null) AfterEdit(this, new RowColEventArgs(e.RowIndex + 1, e.ColumnIndex + 1));
 		}
 
 		private void gridScroll(object sender, ScrollEventArgs e)
