@@ -59,6 +59,13 @@ namespace RdePocket.Tests
 			return form.Field<ComboBox>("tablesNameComboBox").Enabled;
 		}
 
+		// New: the dialog answered with a name and OK or Cancel
+		public static void NewTable(this Form1 form, string name, DialogResult answer)
+		{
+			Answer<NewTableDialog>(dialog => { dialog.NameTableTextBox.Text = name; dialog.DialogResult = answer; });
+			form.Field<Button>("NewTableButton").PerformClick();
+		}
+
 		// Types text in a cell of the grid as the user does
 		public static void Type(this Form1 form, int row, int col, string text)
 		{

@@ -22,8 +22,7 @@ namespace RdePocket.Tests
 			Program.Run(form =>
 			{
 				form.Connect(Device.Host);
-				Program.Answer<NewTableDialog>(dialog => { dialog.NameTableTextBox.Text = "Pumps"; dialog.DialogResult = DialogResult.OK; });
-				form.Field<Button>("NewTableButton").PerformClick();
+				form.NewTable("Pumps", DialogResult.OK);
 				form.Type(1, 1, "Speed");
 				form.Type(2, 2, "%mw12");
 				Program.Answer<SaveDialog>(dialog =>
@@ -51,8 +50,7 @@ namespace RdePocket.Tests
 			Program.Run(form =>
 			{
 				form.Connect(Device.Host);
-				Program.Answer<NewTableDialog>(dialog => { dialog.NameTableTextBox.Text = "Pumps"; dialog.DialogResult = DialogResult.OK; });
-				form.Field<Button>("NewTableButton").PerformClick();
+				form.NewTable("Pumps", DialogResult.OK);
 				string said = null;
 				bool stayed = false;
 				Program.Answer<SaveDialog>(dialog =>

@@ -80,15 +80,12 @@ namespace RdePocket.Tests
 			Program.Run(form =>
 			{
 				form.Connect(Device.Host);
-				Program.Answer<NewTableDialog>(dialog => { dialog.NameTableTextBox.Text = "Valves"; dialog.DialogResult = DialogResult.OK; });
-				form.Field<Button>("NewTableButton").PerformClick();
+				form.NewTable("Valves", DialogResult.OK);
 				Assert.Equal(new object[] {"Empty", "Valves", "Pumps", "Tanks"}, Program.Items(form.tablesNameComboBox));
 				Assert.Equal("Valves", form.tablesNameComboBox.Text);
 				Assert.Equal(33, form.dataFlexGrid.Rows.Count);
-				Program.Answer<NewTableDialog>(dialog => dialog.DialogResult = DialogResult.OK);
-				form.Field<Button>("NewTableButton").PerformClick();
-				Program.Answer<NewTableDialog>(dialog => { dialog.NameTableTextBox.Text = "Tubes"; dialog.DialogResult = DialogResult.Cancel; });
-				form.Field<Button>("NewTableButton").PerformClick();
+				form.NewTable("", DialogResult.OK);
+				form.NewTable("Tubes", DialogResult.Cancel);
 				Assert.Equal(4, form.tablesNameComboBox.Items.Count);
 			});
 		}
