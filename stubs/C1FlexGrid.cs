@@ -155,6 +155,7 @@ namespace C1.Win.C1FlexGrid
 			grid.AllowUserToAddRows = false;
 			grid.AllowUserToDeleteRows = false;
 			grid.EnableHeadersVisualStyles = false;
+			grid.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
 			Styles = new CellStyleCollection(grid);
 			Cols = new ColumnCollection(grid);
 			Rows = new RowCollection(grid);

@@ -10,7 +10,7 @@ usage: device.py [--host ADDRESS] [--folder DIR] [command ...]
 --host is the loopback address to serve on (127.0.0.1). Without --folder the device works on a
 copy of the shipped folder/. With a command it serves while the command runs and exits with it.
 """
-import argparse, os, shutil, subprocess, sys, tempfile, threading
+import argparse, os, shutil, signal, subprocess, sys, tempfile, threading
 import xml.etree.ElementTree as ET
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from xml.sax.saxutils import escape
@@ -115,6 +115,7 @@ def main():
     parser.add_argument('--folder')
     parser.add_argument('command', nargs=argparse.REMAINDER)
     args = parser.parse_args()
+    signal.signal(signal.SIGTERM, lambda *_: sys.exit(0))  # removes the copy
     with tempfile.TemporaryDirectory() as copy:
         folder = args.folder
         if folder is None:

@@ -72,6 +72,7 @@ namespace RdePocket.Tests
 		{
 			process.Kill();
 			process.WaitForExit();
+			Directory.Delete(Path.GetDirectoryName(Folder), true);
 		}
 
 		public void Dispose()

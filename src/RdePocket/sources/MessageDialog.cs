@@ -37,12 +37,14 @@ namespace com.dorvarix.rdepocket
 			// 
 			// MessageDialog
 			// 
+			this.AcceptButton = this.OkButton;
 			this.ClientSize = new System.Drawing.Size(240, 156);
 			this.Controls.Add(this.MessageLabel);
 			this.Controls.Add(this.OkButton);
 			this.ControlBox = false;
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
+			this.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.25F, System.Drawing.FontStyle.Regular);
 			this.Text = "Data Editor";
 		}
 	}

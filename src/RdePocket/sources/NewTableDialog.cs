@@ -21,6 +21,7 @@ namespace com.dorvarix.rdepocket
 			this.NameTableTextBox.Size = new System.Drawing.Size(224, 20);
 			this.NameTableTextBox.Text = "";
 			this.Controls.Add(this.NameTableTextBox);
+			this.ActiveControl = this.NameTableTextBox;
 			this.Text = "New:";
 		}
 	}

@@ -8,7 +8,7 @@ namespace Com.Dorvarix.Thinlet.Rde
 	/// DOM of the Thinlet parser. A node is a chain of object[3] entries {key, value, next}:
 	/// {":class", tagName, ...} first, then the attributes {name, "value", ...}, the text
 	/// {":text", "text", ...} and the first child of each tag {tag, firstChild, ...}; the
-	/// chain ends with {":next", nextSiblingOfTheSameTag, null}.
+	/// chain ends with {":next", nextSiblingOfTheSameTag, null}, left out when null after a text.
 	/// </summary>
 	public class Thinlet
 	{
@@ -29,24 +29,25 @@ namespace Com.Dorvarix.Thinlet.Rde
 			return null;
 		}
 
-		// A new entry goes before ":next"; a null value removes the entry (":next" stays, with null)
+		// A new entry goes before ":next"; a null value removes the entry, but for the ":next"
+		// of a node without text (it closes the tag of a node of attributes)
 		private static void set(System.Object node, System.String key, System.Object value)
 		{
 			System.Object[] previous = (System.Object[]) node;
 			System.Object[] entry = (System.Object[]) previous[2];
-			while (!key.Equals(entry[0]) && !":next".Equals(entry[0]))
+			while (entry != null && !key.Equals(entry[0]) && !":next".Equals(entry[0]))
 			{
 				previous = entry;
 				entry = (System.Object[]) entry[2];
 			}
-			if (!key.Equals(entry[0]))
+			if (entry == null || !key.Equals(entry[0]))
 			{
 				if (value != null)
 				{
 					previous[2] = new System.Object[] {key, value, entry};
 				}
 			}
-			else if (value != null || key.Equals(":next"))
+			else if (value != null || (key.Equals(":next") && get(node, ":text") == null))
 			{
 				entry[1] = value;
 			}
@@ -64,6 +65,7 @@ namespace Com.Dorvarix.Thinlet.Rde
 		public static void setDOMText(System.Object node, System.String text)
 		{
 			set(node, ":text", text);
+			set(node, ":next", get(node, ":next"));
 		}
 
 		public static System.String getDOMAttribute(System.Object node, System.String key)
@@ -178,7 +180,7 @@ namespace Com.Dorvarix.Thinlet.Rde
 				}
 				else
 				{
-					set(node, ":text", reader.Value.Trim());
+					setDOMText(node, reader.Value.Trim());
 					reader.Read();
 				}
 			}
