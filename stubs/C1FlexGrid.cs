@@ -197,7 +197,7 @@ namespace C1.Win.C1FlexGrid
 
 		private void gridScroll(object sender, ScrollEventArgs e)
 		{
-			if (e.ScrollOrientation != ScrollOrientation.VerticalScroll || AfterScroll == null) return;
+			if (AfterScroll == null) return;
 			CellRange range = new CellRange();
 			range.r1 = TopRow;
 			range.r2 = BottomRow;
@@ -242,7 +242,7 @@ namespace C1.Win.C1FlexGrid
 		public int Col { get { return grid.CurrentCell == null ? -1 : grid.CurrentCell.ColumnIndex + 1; } }
 		public int RowSel { get { return Selection.r2; } }
 		public int ColSel { get { return Selection.c2; } }
-		public int TopRow { get { return grid.FirstDisplayedScrollingRowIndex + 1; } }
+		public int TopRow { get { return grid.HitTest(1, grid.ColumnHeadersHeight + 1).RowIndex + 1; } }
 		public int BottomRow { get { return TopRow + grid.DisplayedRowCount(false) - 1; } }
 
 		// The selected cells, or the cursor cell when none is

@@ -1,4 +1,6 @@
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using com.dorvarix.rdepocket;
 using com.dorvarix.rdepocket.SymbolicXmlDa;
 using Xunit;
@@ -44,6 +46,27 @@ namespace RdePocket.Tests
 				string mark = form.CommunicationStatus.Text;
 				Assert.Contains(mark, new[] {"  <>", " <<>>", "<<<>>>"});
 				Program.Until(() => form.CommunicationStatus.Text != mark);
+			});
+		}
+
+		[Fact]
+		public void RowsScrolledIntoViewArePolled()
+		{
+			string rows = "";
+			for (int row = 1; row < 20; row++)
+			{
+				rows += Device.Row("", "%MW" + row, "INT");
+			}
+			device.Tables(Device.Table("Pumps", rows));
+			Program.Run(form =>
+			{
+				ShowPumps(form);
+				Program.Until(() => "0".Equals(form.dataFlexGrid[1, 4]));
+				Assert.Equal("", form.dataFlexGrid[19, 4]);
+				DataGridView grid = (DataGridView) form.dataFlexGrid.Controls[0];
+				ScrollBar bar = (ScrollBar) typeof(DataGridView).GetProperty("VerticalScrollBar", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(grid);
+				typeof(ScrollBar).GetMethod("OnScroll", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(bar, new object[] {new ScrollEventArgs(ScrollEventType.ThumbPosition, 15 * grid.Rows[0].Height)});
+				Program.Until(() => "0".Equals(form.dataFlexGrid[19, 4]));
 			});
 		}
 
