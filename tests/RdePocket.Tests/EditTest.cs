@@ -118,8 +118,12 @@ namespace RdePocket.Tests
 			Edit((form, grid) =>
 			{
 				Select(grid, 1, 1, 1, 2);
+				form.Call("contextMenu1_Popup");
+				Assert.False(form.dataFlexGrid.ContextMenu.MenuItems[1].Enabled);
 				Menu(form, 0);
 				Select(grid, 3, 1, 3, 1);
+				form.Call("contextMenu1_Popup");
+				Assert.True(form.dataFlexGrid.ContextMenu.MenuItems[1].Enabled);
 				Menu(form, 1);
 				Assert.Equal(new object[] {"Speed", "%MW10", ""}, Row(form, 3));
 				Assert.Equal(new object[] {"Speed", "%MW10", ""}, ModelRow(2));

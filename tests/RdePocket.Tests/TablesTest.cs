@@ -48,14 +48,17 @@ namespace RdePocket.Tests
 		public void ConnectedAddressIsOfferedAtTheNextStart()
 		{
 			Program.Run(form => form.Connect(Device.Host));
-			Program.Run(form =>
+			for (int start = 0; start < 2; start++)
 			{
-				ComboBox history = form.Field<ComboBox>("urlComboBox");
-				Assert.Equal(Device.Host, history.Items[0]);
-				history.SelectedIndex = 0;
-				Assert.True(form.tablesNameComboBox.Enabled);
-				Assert.Equal(Device.Host, form.Field<TextBox>("urlTextBox").Text);
-			});
+				Program.Run(form =>
+				{
+					ComboBox history = form.Field<ComboBox>("urlComboBox");
+					Assert.Equal(new object[] {Device.Host}, Program.Items(history));
+					history.SelectedIndex = 0;
+					Assert.True(form.tablesNameComboBox.Enabled);
+					Assert.Equal(Device.Host, form.Field<TextBox>("urlTextBox").Text);
+				});
+			}
 		}
 
 		[Fact]

@@ -42,6 +42,10 @@ namespace com.dorvarix.rdepocket
 
 		public void save()
 		{
+			if (textBox.Text.Length == 0)
+			{
+				return;
+			}
 			ArrayList addresses = load();
 			addresses.Remove(textBox.Text);
 			addresses.Insert(0, textBox.Text);
