@@ -242,6 +242,7 @@ namespace C1.Win.C1FlexGrid
 		public int Col { get { return grid.CurrentCell == null ? -1 : grid.CurrentCell.ColumnIndex + 1; } }
 		public int RowSel { get { return Selection.r2; } }
 		public int ColSel { get { return Selection.c2; } }
+		// The first row shown (Mono's FirstDisplayedScrollingRowIndex does not follow the scroll bar)
 		public int TopRow { get { return grid.HitTest(1, grid.ColumnHeadersHeight + 1).RowIndex + 1; } }
 		public int BottomRow { get { return TopRow + grid.DisplayedRowCount(false) - 1; } }
 
