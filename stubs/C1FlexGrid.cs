@@ -168,8 +168,11 @@ namespace C1.Win.C1FlexGrid
 			Controls.Add(grid);
 		}
 
+		// A right-click opens the menu and begins no edit
 		private void gridCellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
 		{
+			e.Cancel = Control.MouseButtons == MouseButtons.Right;
+			if (e.Cancel) return;
 			RowColEventArgs args = new RowColEventArgs(e.RowIndex + 1, e.ColumnIndex + 1);
 			if (BeforeEdit != null) BeforeEdit(this, args);
 			if (!args.Cancel && StartEdit != null) StartEdit(this, args);
@@ -246,7 +249,7 @@ namespace C1.Win.C1FlexGrid
 		public int TopRow { get { return grid.HitTest(1, grid.ColumnHeadersHeight + 1).RowIndex + 1; } }
 		public int BottomRow { get { return TopRow + grid.DisplayedRowCount(false) - 1; } }
 
-		// The selected cells, or the cursor cell when none is
+		// The selected cells, or the cursor cell when it is not among them (a click moves it first)
 		public CellRange Selection
 		{
 			get
@@ -261,7 +264,7 @@ namespace C1.Win.C1FlexGrid
 					range.c1 = Math.Min(range.c1, cell.ColumnIndex + 1);
 					range.c2 = Math.Max(range.c2, cell.ColumnIndex + 1);
 				}
-				if (range.r2 < 0)
+				if (range.r2 < 0 || grid.CurrentCell != null && !grid.CurrentCell.Selected)
 				{
 					range.r1 = range.r2 = Row;
 					range.c1 = range.c2 = Col;
@@ -270,9 +273,10 @@ namespace C1.Win.C1FlexGrid
 			}
 		}
 
+		// Under Mono only setting the current cell scrolls, and it keeps an edit of that cell
 		public void ShowCell(int row, int col)
 		{
-			if (row >= 1 && row <= grid.RowCount && !grid.Rows[row - 1].Displayed) grid.FirstDisplayedScrollingRowIndex = row - 1;
+			if (row >= 1 && row <= grid.RowCount && col >= 1) grid.CurrentCell = grid[col - 1, row - 1];
 		}
 
 		public void StartEditing()

@@ -75,6 +75,7 @@ namespace com.dorvarix.rdepocket
 			// 
 			// SaveDialog
 			// 
+			this.Font = new System.Drawing.Font("Microsoft Sans Serif", 7.25F, System.Drawing.FontStyle.Regular);
 			this.Controls.Add(this.CancelButton);
 			this.Controls.Add(this.PasswordTextBox);
 			this.Controls.Add(this.label1);
