@@ -198,8 +198,10 @@ namespace C1.Win.C1FlexGrid
 			if (AfterEdit != null) AfterEdit(this, new RowColEventArgs(e.RowIndex + 1, e.ColumnIndex + 1));
 		}
 
+		// Mono places the editor before it scrolls to the cell: the editor follows the cell
 		private void gridScroll(object sender, ScrollEventArgs e)
 		{
+			if (grid.EditingControl != null) grid.EditingControl.Bounds = grid.GetCellDisplayRectangle(grid.CurrentCell.ColumnIndex, grid.CurrentCell.RowIndex, false);
 			if (AfterScroll == null) return;
 			CellRange range = new CellRange();
 			range.r1 = TopRow;
