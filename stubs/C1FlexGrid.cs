@@ -165,6 +165,7 @@ namespace C1.Win.C1FlexGrid
 			grid.CellEndEdit += gridCellEndEdit;
 			grid.Scroll += gridScroll;
 			grid.RowPostPaint += gridRowPostPaint;
+			grid.MouseDown += gridMouseDown;
 			Controls.Add(grid);
 		}
 
@@ -177,6 +178,15 @@ namespace C1.Win.C1FlexGrid
 			if (BeforeEdit != null) BeforeEdit(this, args);
 			if (!args.Cancel && StartEdit != null) StartEdit(this, args);
 			e.Cancel = args.Cancel;
+		}
+
+		// A tap on a row's header moves the cursor into that row (Mono selects the row only)
+		private void gridMouseDown(object sender, MouseEventArgs e)
+		{
+			DataGridView.HitTestInfo hit = grid.HitTest(e.X, e.Y);
+			if (e.Button != MouseButtons.Left || hit.Type != DataGridViewHitTestType.RowHeader) return;
+			grid.CurrentCell = grid[0, hit.RowIndex];
+			grid.Rows[hit.RowIndex].Selected = true;
 		}
 
 		// The cell takes what Editor.Text holds once ValidateEdit is handled
