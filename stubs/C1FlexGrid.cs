@@ -132,7 +132,7 @@ namespace C1.Win.C1FlexGrid
 
 	public class C1FlexGrid : Control
 	{
-		private readonly DataGridView grid = new DataGridView();
+		private readonly DataGridView grid = new GridView();
 		private bool validated; // ValidateEdit was raised for the edit that ends
 		public readonly TextBox Editor = new TextBox(); // Holds the text of the cell being edited
 		public readonly CellStyleCollection Styles;
@@ -148,6 +148,15 @@ namespace C1.Win.C1FlexGrid
 		public event RowColEventHandler BeforeEdit, StartEdit, AfterEdit;
 		public event ValidateEditEventHandler ValidateEdit;
 		public event RangeEventHandler AfterScroll;
+
+		// A right-click opens the menu on the selection as it stands (Mono would select the clicked cell)
+		private class GridView : DataGridView
+		{
+			protected override void OnMouseDown(MouseEventArgs e)
+			{
+				if (e.Button != MouseButtons.Right) base.OnMouseDown(e);
+			}
+		}
 
 		public C1FlexGrid()
 		{

@@ -62,6 +62,11 @@ namespace RdePocket.Tests
 				Assert.Equal(new object[] {"Counter", "%MD20", "DINT"}, Row(form, 3));
 				Assert.Equal(new object[] {"Counter", "%MD20", "DINT"}, ModelRow(2));
 				Program.Until(() => "0".Equals(form.dataFlexGrid[3, 4]));
+				Select(grid, 3, 1, 3, 1);
+				Menu(form, 2);
+				form.Type(1, 1, "Speed");
+				form.Type(3, 1, "Speed");
+				Assert.Equal(new object[] {"Speed", "%MW10", "INT"}, ModelRow(2));
 			});
 		}
 
@@ -130,6 +135,11 @@ namespace RdePocket.Tests
 				Select(grid, 3, 1, 3, 2);
 				Menu(form, 2);
 				Assert.Equal(new object[] {"", "", ""}, ModelRow(2));
+				Select(grid, 1, 1, 2, 2);
+				Menu(form, 0);
+				Select(grid, 3, 1, 3, 1);
+				Menu(form, 1);
+				Assert.Equal(new object[] {"Speed", "%MW10", ""}, Row(form, 3));
 			});
 		}
 
@@ -144,6 +154,10 @@ namespace RdePocket.Tests
 				Assert.Equal(new object[] {"", "%MW12", "INT"}, Row(form, 1));
 				Assert.Equal(new object[] {"", "%MW12", "INT"}, ModelRow(0));
 				Assert.Equal(rows, Form1.rde.getRowCount());
+				Select(grid, 1, 1, 1, 3);
+				Menu(form, 2);
+				Assert.Null(grid.Rows[0].HeaderCell.Tag);
+				Assert.Equal(new object[] {"", "", ""}, ModelRow(0));
 			});
 		}
 

@@ -22,7 +22,7 @@ namespace RdePocket.Tests
 			Program.Run(form =>
 			{
 				form.Connect(Device.Host);
-				form.NewTable("Pumps", DialogResult.OK);
+				form.NewTable("Pumps & Tanks", DialogResult.OK);
 				form.Type(1, 1, "Speed");
 				form.Type(2, 2, "%mw12");
 				Program.Answer<SaveDialog>(dialog =>
@@ -36,7 +36,7 @@ namespace RdePocket.Tests
 			Program.Run(form =>
 			{
 				form.Connect(Device.Host);
-				Assert.Equal(new object[] {"Empty", "Pumps"}, Program.Items(form.tablesNameComboBox));
+				Assert.Equal(new object[] {"Empty", "Pumps & Tanks"}, Program.Items(form.tablesNameComboBox));
 				form.tablesNameComboBox.SelectedIndex = 1;
 				Assert.Equal(new object[] {"Speed", "%MW10", "INT", "", "%MW12", "INT"},
 					new[] {form.dataFlexGrid[1, 1], form.dataFlexGrid[1, 2], form.dataFlexGrid[1, 3], form.dataFlexGrid[2, 1], form.dataFlexGrid[2, 2], form.dataFlexGrid[2, 3]});

@@ -27,6 +27,7 @@ namespace RdePocket.Tests
 				Assert.True(form.dataFlexGrid.Enabled);
 				Assert.True(form.Field<Button>("NewTableButton").Enabled);
 				Assert.False(form.Field<Button>("DelButton").Enabled);
+				Assert.Contains("<table>", new FileManager("/rdt/default.xml").getAsciiFile());
 			});
 		}
 

@@ -429,7 +429,7 @@ this.Load += new System.EventHandler(this.Form1_Load);
 	private void pastMenuItem_Click(object sender, EventArgs e)
 	{
 		 CellRange selection = dataFlexGrid.Selection;
-		for(int i = 0; i <= clipBoard.r2-clipBoard.r1; i++){
+		for(int i = 0; i <= clipBoard.r2-clipBoard.r1 && selection.r1 + i < dataFlexGrid.Rows.Count; i++){
 			for(int j = 0; j <= clipBoard.c2-clipBoard.c1; j ++){
 				dataFlexGrid[selection.r1 + i, j + clipBoard.c1] =  pasteBuffer[i,j];
 			}

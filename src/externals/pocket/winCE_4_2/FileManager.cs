@@ -91,6 +91,7 @@ namespace com.dorvarix.rdepocket
 		public FileManager(System.String aFileName)
 		{
 			host = "localhost";
+			port = 80;
 			fileName = aFileName;
 		}
 		
@@ -123,7 +124,7 @@ namespace com.dorvarix.rdepocket
 				try
 				{
 					connectHttp(fileName);
-					res = ((System.Object) httpStream).ToString();
+					res = new StreamReader(httpStream, Encoding.ASCII).ReadToEnd();
 				}
 				finally
 				{

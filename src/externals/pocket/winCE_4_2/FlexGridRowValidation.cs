@@ -33,6 +33,7 @@ namespace com.dorvarix.rdepocket
 
 		public void BeforeEdit(object sender, C1.Win.C1FlexGrid.RowColEventArgs e)
 		{
+			oldValue = "";
 			if(dataFlexGrid[e.Row,e.Col] == null) return;
 			oldValue = dataFlexGrid[e.Row,e.Col].ToString();
 		}

@@ -76,7 +76,7 @@ namespace com.dorvarix.rdepocket
 					{
 						throw new System.Exception("Address missing");
 					}
-					if (!((System.String) tableView[aRow, 3]).Equals(""))
+					if (!"".Equals(tableView[aRow, 3]))
 					{
 						tableView[aRow, 3] = "";
 						tableView[aRow, 4] = "";

@@ -475,7 +475,7 @@ namespace com.dorvarix.rdepocket
 				else if (node[0] == ":text")
 				{
 					out_Renamed.Append(">");
-					out_Renamed.Append(node[1]);
+					out_Renamed.Append(System.Security.SecurityElement.Escape((System.String) node[1]));
 					exportRecursively(depth, RdeAbstract.TEXT_NODE, (System.Object[]) node[2], tagName, out_Renamed);
 				}
 				else if (node[0] == ":next")
@@ -511,7 +511,7 @@ namespace com.dorvarix.rdepocket
 					out_Renamed.Append(node[0]);
 					out_Renamed.Append("=");
 					out_Renamed.Append("\"");
-					out_Renamed.Append(node[1]);
+					out_Renamed.Append(System.Security.SecurityElement.Escape((System.String) node[1]));
 					out_Renamed.Append("\" ");
 					exportRecursively(depth, RdeAbstract.ATTRIB_NODE, (System.Object[]) node[2], tagName, out_Renamed);
 				}
