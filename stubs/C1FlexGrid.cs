@@ -149,7 +149,7 @@ namespace C1.Win.C1FlexGrid
 		public event ValidateEditEventHandler ValidateEdit;
 		public event RangeEventHandler AfterScroll;
 
-		// A right-click opens the menu on the selection as it stands (Mono would select the clicked cell)
+		// A right-click opens the menu on the selection as it stands and begins no edit (Mono would select the clicked cell and edit it)
 		private class GridView : DataGridView
 		{
 			protected override void OnMouseDown(MouseEventArgs e)
@@ -178,11 +178,8 @@ namespace C1.Win.C1FlexGrid
 			Controls.Add(grid);
 		}
 
-		// A right-click opens the menu and begins no edit
 		private void gridCellBeginEdit(object sender, DataGridViewCellCancelEventArgs e)
 		{
-			e.Cancel = Control.MouseButtons == MouseButtons.Right;
-			if (e.Cancel) return;
 			RowColEventArgs args = new RowColEventArgs(e.RowIndex + 1, e.ColumnIndex + 1);
 			if (BeforeEdit != null) BeforeEdit(this, args);
 			if (!args.Cancel && StartEdit != null) StartEdit(this, args);
