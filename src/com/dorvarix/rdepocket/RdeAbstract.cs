@@ -190,10 +190,10 @@ namespace com.dorvarix.rdepocket
 				}
 				
 				// Create a copy of the table
-				StringBuilder out_Renamed = new StringBuilder();
-				exportRecursively(0, RdeAbstract.ROOT_NODE, (System.Object[]) clipBoard, null, out_Renamed);
+				StringBuilder output = new StringBuilder();
+				exportRecursively(0, RdeAbstract.ROOT_NODE, (System.Object[]) clipBoard, null, output);
 				
-				System.Byte[] byteArray = com.dorvarix.rdepocket.SupportClass.ToByteArray(out_Renamed.ToString());
+				System.Byte[] byteArray = SupportClass.ToByteArray(output.ToString());
 				System.IO.MemoryStream stream = new System.IO.MemoryStream(byteArray);
 				System.Object dom = parseDOM(stream);
 				System.Object node = Thinlet.getDOMNode(dom, "name", 0);
@@ -306,13 +306,13 @@ namespace com.dorvarix.rdepocket
 
 				System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
 				
-				StringBuilder out_Renamed = new StringBuilder();
-				out_Renamed.Append("<?xml version=\"1.0\" encoding=\"ISO-8859-1\"?>\n");
-				out_Renamed.Append("<definitions>\n");
+				StringBuilder output = new StringBuilder();
+				output.Append("<?xml version=\"1.0\" encoding=\"ISO-8859-1\"?>\n");
+				output.Append("<definitions>\n");
 				System.Object tableNode = Thinlet.getDOMNode(dataSetNode, "table", 1);
 				try
 				{
-					exportRecursively(0, ROOT_NODE, (System.Object[]) tableNode, null, out_Renamed);
+					exportRecursively(0, ROOT_NODE, (System.Object[]) tableNode, null, output);
 				}
 				catch (System.Exception ex)
 				{
@@ -320,12 +320,12 @@ namespace com.dorvarix.rdepocket
 					messageDialog("Error converting to xml format: " + ex.Message);
 					return false;
 				}
-				out_Renamed.Append("</definitions>\n");
+				output.Append("</definitions>\n");
 				
 				System.String path = appendFtpPathToFile(m_host, getHttpPathOfNameSpace(m_host, m_namespace));
 
 				FileManager fileManager = new FileManager(m_host, m_port, path);
-				fileManager.putZipEntry("rdt.xml", out_Renamed);
+				fileManager.putZipEntry("rdt.xml", output);
 
 				System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Default;
 
@@ -431,7 +431,7 @@ namespace com.dorvarix.rdepocket
 			return ((System.String) tableView[row, i]);
 		}
 		// mode == 1 is the indication of a attribute node
-		private void  exportRecursively(int depth, int mode, System.Object[] node, System.String tagName, System.Text.StringBuilder out_Renamed)
+		private void  exportRecursively(int depth, int mode, System.Object[] node, System.String tagName, System.Text.StringBuilder output)
 		{
 			System.Text.StringBuilder endString = new System.Text.StringBuilder();
 			System.Text.StringBuilder nextEndString = new System.Text.StringBuilder();
@@ -449,9 +449,9 @@ namespace com.dorvarix.rdepocket
 				if (tagName != null)
 				{
 					// WARNING THIS IS THE ONLY TAG WITH NO OPENED '>' !!!
-					out_Renamed.Append("</");
-					out_Renamed.Append(tagName); // get name
-					out_Renamed.Append(">\n");
+					output.Append("</");
+					output.Append(tagName); // get name
+					output.Append(">\n");
 					return ;
 				}
 			}
@@ -461,22 +461,22 @@ namespace com.dorvarix.rdepocket
 				{
 					if (node[2] == null)
 					{
-						out_Renamed.Append(endString);
-						out_Renamed.Append("<");
-						out_Renamed.Append(node[1]);
-						out_Renamed.Append("/>\n");
+						output.Append(endString);
+						output.Append("<");
+						output.Append(node[1]);
+						output.Append("/>\n");
 						return ;
 					}
-					out_Renamed.Append(endString);
-					out_Renamed.Append("<");
-					out_Renamed.Append(node[1]);
-					exportRecursively(depth + 1, RdeAbstract.CLASS_NODE, (System.Object[]) node[2], (System.String) node[1], out_Renamed);
+					output.Append(endString);
+					output.Append("<");
+					output.Append(node[1]);
+					exportRecursively(depth + 1, RdeAbstract.CLASS_NODE, (System.Object[]) node[2], (System.String) node[1], output);
 				}
 				else if (node[0] == ":text")
 				{
-					out_Renamed.Append(">");
-					out_Renamed.Append(System.Security.SecurityElement.Escape((System.String) node[1]));
-					exportRecursively(depth, RdeAbstract.TEXT_NODE, (System.Object[]) node[2], tagName, out_Renamed);
+					output.Append(">");
+					output.Append(System.Security.SecurityElement.Escape((System.String) node[1]));
+					exportRecursively(depth, RdeAbstract.TEXT_NODE, (System.Object[]) node[2], tagName, output);
 				}
 				else if (node[0] == ":next")
 				{
@@ -485,54 +485,54 @@ namespace com.dorvarix.rdepocket
 						// WARNING: the option mode is necessary to let us use 2 different way to close the tag
 						if (mode == RdeAbstract.ATTRIB_NODE || mode == RdeAbstract.CLASS_NODE)
 						{
-							out_Renamed.Append(">\n");
+							output.Append(">\n");
 						}
-						exportRecursively(depth, RdeAbstract.OBJECT_NODE, (System.Object[]) node[2], tagName, out_Renamed);
+						exportRecursively(depth, RdeAbstract.OBJECT_NODE, (System.Object[]) node[2], tagName, output);
 					}
 					else
 					{
 						if (mode == RdeAbstract.ATTRIB_NODE || mode == RdeAbstract.CLASS_NODE)
 						{
-							out_Renamed.Append("/>\n");
+							output.Append("/>\n");
 						}
 						else
 						{
-							out_Renamed.Append(nextEndString);
-							out_Renamed.Append("</");
-							out_Renamed.Append(tagName); // get name
-							out_Renamed.Append(">\n");
+							output.Append(nextEndString);
+							output.Append("</");
+							output.Append(tagName); // get name
+							output.Append(">\n");
 						}
 					}
-					exportRecursively(depth - 1, RdeAbstract.NEXT_NODE, (System.Object[]) node[1], null, out_Renamed);
+					exportRecursively(depth - 1, RdeAbstract.NEXT_NODE, (System.Object[]) node[1], null, output);
 				}
 				else if (node[1] is System.String)
 				{
-					out_Renamed.Append(" ");
-					out_Renamed.Append(node[0]);
-					out_Renamed.Append("=");
-					out_Renamed.Append("\"");
-					out_Renamed.Append(System.Security.SecurityElement.Escape((System.String) node[1]));
-					out_Renamed.Append("\" ");
-					exportRecursively(depth, RdeAbstract.ATTRIB_NODE, (System.Object[]) node[2], tagName, out_Renamed);
+					output.Append(" ");
+					output.Append(node[0]);
+					output.Append("=");
+					output.Append("\"");
+					output.Append(System.Security.SecurityElement.Escape((System.String) node[1]));
+					output.Append("\" ");
+					exportRecursively(depth, RdeAbstract.ATTRIB_NODE, (System.Object[]) node[2], tagName, output);
 				}
 				else if (node[1] is System.Object[])
 				{
 					if (mode == RdeAbstract.ATTRIB_NODE || mode == RdeAbstract.CLASS_NODE)
 					{
-						out_Renamed.Append(">\n");
+						output.Append(">\n");
 					}
 					if (node[2] == null)
 					{
-						exportRecursively(depth, RdeAbstract.OBJECT_NODE, (System.Object[]) node[1], null, out_Renamed);
-						out_Renamed.Append(nextEndString);
-						out_Renamed.Append("</");
-						out_Renamed.Append(tagName); // get name
-						out_Renamed.Append(">\n");
+						exportRecursively(depth, RdeAbstract.OBJECT_NODE, (System.Object[]) node[1], null, output);
+						output.Append(nextEndString);
+						output.Append("</");
+						output.Append(tagName); // get name
+						output.Append(">\n");
 					}
 					else
 					{
-						exportRecursively(depth, RdeAbstract.OBJECT_NODE, (System.Object[]) node[1], null, out_Renamed);
-						exportRecursively(depth, RdeAbstract.OBJECT_NODE, (System.Object[]) node[2], tagName, out_Renamed);
+						exportRecursively(depth, RdeAbstract.OBJECT_NODE, (System.Object[]) node[1], null, output);
+						exportRecursively(depth, RdeAbstract.OBJECT_NODE, (System.Object[]) node[2], tagName, output);
 					}
 				}
 				else
@@ -549,7 +549,6 @@ namespace com.dorvarix.rdepocket
 
 				// We update table with cell edit value
 
-				System.String address = (System.String)tableView[rowToValidate, 1];
 				rowToWrite(rowToValidate - 1);
 
 				deviceAdapter.bindModelToModbus();
@@ -627,7 +626,7 @@ namespace com.dorvarix.rdepocket
 				int i = m_host.IndexOf(":");
 				if (i > 0) {
 					m_port = int.Parse( m_host.Substring(i + 1));
-					m_host = m_host.Substring(0, (i) - (0));
+					m_host = m_host.Substring(0, i);
 				}
 				
 				if (Animate)
@@ -636,7 +635,7 @@ namespace com.dorvarix.rdepocket
 				}
 				
 				try {
-					System.Net.IPAddress ipAddress = System.Net.IPAddress.Parse(getTcpAddress());
+					System.Net.IPAddress.Parse(getTcpAddress());
 				} catch (System.Exception ex) {
 					message(ex);
 					return false;
@@ -693,7 +692,7 @@ namespace com.dorvarix.rdepocket
 			}
 			if (lastDS && root.Length > 0)
 			{
-				root = root.Substring(0, (root.Length - 1) - (0));
+				root = root.Substring(0, root.Length - 1);
 			}
 			if (root.Length > 0)
 			{
