@@ -227,7 +227,7 @@ namespace com.dorvarix.rdepocket
 				string oldValue;
 				string newValue;
 				int x,y;
-				counterForMessage = ++counterForMessage;
+				counterForMessage++;
 				if (counterForMessage>5) 
 				{
 						view.message("");
@@ -287,7 +287,7 @@ namespace com.dorvarix.rdepocket
 						break;
 					}
 				}
-				affichCommStatus = ++affichCommStatus;
+				affichCommStatus++;
 				if (affichCommStatus>3)
 				{
 					affichCommStatus = 1;
@@ -317,7 +317,7 @@ namespace com.dorvarix.rdepocket
 			{
 				if (DT.getSize(type) == 4 && aValue < 0) 
 				{
-					aValue = aValue +  (long)4294967295L + 1;
+					aValue = aValue + 4294967295L + 1;
 				}
 				retValue = aValue.ToString();
 			}

@@ -22,7 +22,7 @@ namespace com.dorvarix.rdepocket
 		{
 			if (right > left)
 			{
-				object comparison = (System.Object) this[right];
+				object comparison = this[right];
 				int pointerLeft = left - 1;
 				int pointerRight = right;
 				for (; ; )

@@ -26,8 +26,7 @@ namespace com.dorvarix.rdepocket
 			object instance = null;
 			System.Type[] constructorParams = new System.Type[]{};
 
-			ConstructorInfo[] constructors = null;
-			constructors = classType.GetConstructors();
+			ConstructorInfo[] constructors = classType.GetConstructors();
 			if (constructors.Length == 0)
 				throw new System.UnauthorizedAccessException();
 
