@@ -91,7 +91,7 @@ namespace com.dorvarix.rdepocket
 						rde.message("Write not done");
 						return;
 					}
-					if(!rde.setModelCellValue(e.Row-1,3,dataFlexGrid.Editor.Text))
+					if(!rde.setModelCellValue(e.Row-1,Rde.VALUE_COLUMN,dataFlexGrid.Editor.Text))
 						return;
 				}
 			}

@@ -123,7 +123,7 @@ namespace com.dorvarix.rdepocket
 			System.String model;
 			if (rowcount == MaxLine)
 			{
-				model = getModelCellValue(rowcount - 1, 0);
+				model = getModelCellValue(rowcount - 1, NAME_COL);
 				if (model != null && !model.Equals(""))
 				{
 					messageDialog("Number of max lines reach");
@@ -570,7 +570,7 @@ namespace com.dorvarix.rdepocket
 			int rowcount = getColumnCount();
 			for (int i = 0; i < rowcount; i++)
 			{
-				if (i != 3)  // We don't update column value
+				if (i != Rde.VALUE_COLUMN)  // We don't update column value
 				{
 					System.String str = getEditValue(aRow + 1, i + 1);
 					setModelCellValue(aRow, i, str);
@@ -584,7 +584,7 @@ namespace com.dorvarix.rdepocket
 			for (int i = 0; i < rowcount; i++)
 			{
 				
-				System.String key = getModelCellValue(i, 0); // key is the first column -> for all dictionaries !
+				System.String key = getModelCellValue(i, NAME_COL); // key is the first column -> for all dictionaries !
 				if (key.Equals(aKeyName))
 				{
 					if (i != index)
