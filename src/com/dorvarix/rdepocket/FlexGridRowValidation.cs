@@ -63,10 +63,10 @@ namespace com.dorvarix.rdepocket
 					{
 						if(aDescriptions[i].Name.Equals(dataFlexGrid.Editor.Text))
 						{
-							int sT = int.Parse(aDescriptions[i].SymbolType);
+							int symbolType = int.Parse(aDescriptions[i].SymbolType);
 							System.String aAddress = aDescriptions[i].Address;
 						
-							dataFlexGrid[e.Row,3] = DT.toName((short)sT);
+							dataFlexGrid[e.Row,3] = DT.toName((short)symbolType);
 
 							dataFlexGrid[e.Row,2] = aAddress;
 							break;

@@ -184,15 +184,15 @@ namespace com.dorvarix.rdepocket
 				return "BOOL";
 			}
 
-			double address2;
+			double addressNumber;
 
 			// on cherche dans les %MW  
 			int index = 0;
 			for (; index < aAddress.Length && aAddress[index] == '0'; index++);
 			try
 			{
-				address2 = System.Int32.Parse(aAddress.Substring(index));
-				if (address2 < 1 || (address2 > 99999 && address2 < 400001 || address2 > 499999))
+				addressNumber = System.Int32.Parse(aAddress.Substring(index));
+				if (addressNumber < 1 || (addressNumber > 99999 && addressNumber < 400001 || addressNumber > 499999))
 				{
 					throw new System.Exception("Address not supported");
 				}
@@ -201,11 +201,11 @@ namespace com.dorvarix.rdepocket
 			{
 				throw new System.Exception("Invalid address " + aAddress);
 			}
-			if (address2 <= 99999)
+			if (addressNumber <= 99999)
 				return "BOOL";
 			if (aAddress[0] == '4')
 			{
-				if (address2 < 400001)
+				if (addressNumber < 400001)
 				{
 					throw new System.Exception("Address not supported");
 				}
